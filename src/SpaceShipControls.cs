@@ -44,7 +44,7 @@ public class SpaceShipControls : MonoBehaviour {
 
 	void PitchAudioSource (float currentVelocity) {
 		var currentVelocityRatio = Mathf.Abs (currentVelocity / controlledShip.maxSpeed);
-		// Pitch is three times the speed ratio. For example, 30 of 60 gives 1.0, and standing
+		// Pitch is three times the speed ratio. For example, 20 of 60 gives 1.0, and standing
 		// still gives 0. Reversing uses the absolute value.
 		audioSource.pitch = currentVelocityRatio * 3;
 	}
