@@ -11,7 +11,7 @@ public class PlasmaBullet : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		Invoke ("SelfDesctruct", 3.0f);
+		Invoke ("SelfDestruct", 3.0f);
 	}
 	
 	// Update is called once per frame
@@ -22,7 +22,7 @@ public class PlasmaBullet : MonoBehaviour {
 		transform.position += transform.forward * bulletSpeed * Time.deltaTime;
 	}
 
-	void SelfDesctruct () {
+	void SelfDestruct () {
 		Destroy (this.gameObject);
 	}
 
