@@ -46,11 +46,11 @@ public class SpaceShipAutoPilot : MonoBehaviour {
 
 	void OnTriggerStay (Collider other) {
 		if (!other.isTrigger) {
-			var otherAiPhysic = (other.GetComponent<SpaceShipPhysics> () != null);
+			var otherIsShip = (other.GetComponent<SpaceShipPhysics> () != null);
 			// Avoidance applies to non-ships, and to ships facing 90 degrees or more away from
 			// this heading.
-			if ((otherAiPhysic && Vector3.Angle (transform.forward, other.transform.forward) >= 90)
-				|| !otherAiPhysic)
+			if ((otherIsShip && Vector3.Angle (transform.forward, other.transform.forward) >= 90)
+				|| !otherIsShip)
 			{
 				controlledShip.Pitch (collisionAvoidanceVector.x * 4);
 				controlledShip.Pan (collisionAvoidanceVector.y * 4);
